@@ -172,9 +172,9 @@ public class JobTests {
 		foreach (var (difficulty, multiplier, fill) in new [] { ("Easy", 1f, 500f), ("Medium", 1.25f, 500f), ("Hard", 1.5f, 1000f) }) {
 			var controller = Play (difficulty);
 			string lives = Lives;
-			PlaceAt (fill / multiplier / 2 + 0.5f);
-			Assert.Equal (fill / 2, controller.score, 1f);
-			Assert.Equal (50, controller.bonusSlider.value, 1f);
+			PlaceAt (fill * 0.75f / multiplier + 0.5f);
+			Assert.Equal (fill * 0.75f, controller.score, 1f);
+			Assert.Equal (75, controller.bonusSlider.value, 1f);
 			Assert.Equal (lives, Lives);
 			PlaceAt (fill / multiplier + 0.5f);
 			Assert.Equal (lives.Replace ("1", "2").Replace ("0", "1"), Lives);
