@@ -44,7 +44,7 @@ public static class Game {
 			Input.keys.Remove ("space");
 			return;
 		}
-		var button = Visible<Button> ().FirstOrDefault (b => b.name == line);
+		var button = Engine.Live<Button> ().FirstOrDefault (b => b.name == line);
 		if (button == null) {
 			Console.WriteLine ("No visible button '" + line + "'");
 			return;
@@ -53,19 +53,15 @@ public static class Game {
 		Engine.Frame ();
 	}
 
-	static IEnumerable<T> Visible<T> () {
-		return Engine.objects.Where (o => o.activeInHierarchy).Select (o => o.GetComponent<T> ()).Where (c => c != null);
-	}
-
 	static void Show () {
 		Console.WriteLine ("[" + Engine.time.ToString ("F2", CultureInfo.InvariantCulture) + " s]");
-		foreach (var t in Visible<Text> ().Where (t => t.text.Trim () != "")) {
+		foreach (var t in Engine.Live<Text> ().Where (t => t.text.Trim () != "")) {
 			Console.WriteLine ("  " + t.name + ": " + t.text.Replace ("\n", " | "));
 		}
-		foreach (var s in Visible<Slider> ()) {
+		foreach (var s in Engine.Live<Slider> ()) {
 			Console.WriteLine ("  " + s.name + ": " + s.value.ToString ("F0", CultureInfo.InvariantCulture) + "%");
 		}
-		Console.WriteLine ("  buttons: " + string.Join (", ", Visible<Button> ().Select (b => b.name)));
+		Console.WriteLine ("  buttons: " + string.Join (", ", Engine.Live<Button> ().Select (b => b.name)));
 	}
 
 	static GameObject Make (string name, Transform parent = null, string tag = "Untagged") {

@@ -62,7 +62,8 @@ namespace UnityEngine {
 			routines.Add ((owner, body, frame, time + ((body.Current as WaitForSeconds)?.seconds ?? 0)));
 		}
 
-		static IEnumerable<T> Live<T> () {
+		/// <summary>The components of type T on objects active in the scene.</summary>
+		public static IEnumerable<T> Live<T> () {
 			return objects.Where (o => o.activeInHierarchy).SelectMany (o => o.components.OfType<T> ());
 		}
 
