@@ -33,9 +33,10 @@ public class Obstacle : MonoBehaviour {
 			}
 		}
 		else if (other.tag == "Heart") {
-			// The heart is removed before Level's coroutine starts.
+			// The heart is removed, then Heart runs only up to its wait: one more spawn try, without
+			// arming a second heart loop.
 			Destroy (other.gameObject);
-			StartCoroutine(lvlController.Heart());
+			lvlController.Heart().MoveNext();
 		}
 	}
 }

@@ -244,7 +244,7 @@ public class JobTests {
 	public void HeartOnAnObstacleIsRemovedAndTriedAgain () {
 		var level = Play ("Easy").lvlCtrl;
 		UnityEngine.Random.InitState (LowDraw);
-		level.StartCoroutine (level.Heart ());
+		level.Heart ().MoveNext ();
 		var heart = level.hearts.Last ();
 		heart.transform.position = level.activeTrees [0].transform.position;
 		UnityEngine.Random.InitState (LowDraw);
@@ -252,6 +252,13 @@ public class JobTests {
 		Assert.DoesNotContain (heart, Engine.objects);
 		Assert.NotSame (heart, level.hearts.Last ());
 		Assert.Contains (level.hearts.Last (), Engine.objects);
+		// Still one heart loop: in 18 s it arms again two or three times, every 6.02 s.
+		int rearms = 0;
+		for (int n = 0; n < 900; n++) {
+			Engine.Frame ();
+			rearms += level.heartActive ? 1 : 0;
+		}
+		Assert.InRange (rearms, 2, 3);
 	}
 
 	[Fact]
