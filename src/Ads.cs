@@ -4,8 +4,8 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 /// <summary>
-/// Rewarded-video screen shown after a loss; calls DontDestroyOnLoad on itself, so it outlives
-/// scene reloads and finds the scene objects again in Start.
+/// Rewarded-video screen shown after a loss; calls DontDestroyOnLoad on itself, and restart destroys
+/// it, as the reloaded scene brings its own Ads that finds the scene objects again in Start.
 /// </summary>
 public class Ads : MonoBehaviour {
 
@@ -86,9 +86,10 @@ public class Ads : MonoBehaviour {
 	}
 
 	public void restart(){
-		// The panel is reset after LoadLevel is requested; this object survives the load, so the
-		// reset state carries into the new scene.
+		// The panel is reset after LoadLevel is requested; this object is destroyed with the old scene,
+		// so only the new scene's Ads, with its own panel and camera, is left.
 		SceneManager.LoadScene ("Game2");
+		Destroy (gameObject);
 		Continue.SetActive (true);
 		ResultText.text = " ";
 		adsScreen.SetActive (false);

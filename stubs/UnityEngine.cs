@@ -136,8 +136,9 @@ namespace UnityEngine {
 			return copy as T;
 		}
 
+		/// <summary>Removes the object and its children from the scene at once.</summary>
 		public static void Destroy (Object obj) {
-			Engine.objects.Remove (obj as GameObject);
+			Engine.objects.RemoveAll (o => o.transform.IsChildOf ((obj as GameObject).transform));
 		}
 
 		/// <summary>The root object of the component passed survives scene loads.</summary>
@@ -207,6 +208,10 @@ namespace UnityEngine {
 		public Vector3 position;
 		public Transform parent;
 		public Transform root => parent == null ? this : parent.root;
+
+		public bool IsChildOf (Transform ancestor) {
+			return this == ancestor || parent != null && parent.IsChildOf (ancestor);
+		}
 
 		public void SetParent (Transform parent) {
 			this.parent = parent;

@@ -327,7 +327,9 @@ public class JobTests {
 		Assert.NotSame (old, Controller);
 		Assert.True (Visible ("Easy"));
 		Assert.False (Visible ("adsScreen"));
-		Assert.Equal (" ", GameObject.Find ("Ads").GetComponent<Ads> ().ResultText.text);
+		Assert.Empty (GameObject.Find ("Ads").GetComponent<Ads> ().ResultText.text.Trim ());
+		Assert.Single (Engine.Live<Ads> ());
+		Assert.Same (GameObject.Find ("Main Camera").GetComponent<Camera> (), Controller.adsS.adsCanvas.worldCamera);
 		Assert.EndsWith ("HighScore: " + old.score, Controller.Bottom.text);
 	}
 }
