@@ -39,11 +39,12 @@ public class Controls : MonoBehaviour {
 
 		if (Input.touchCount > 0 || Input.GetKey ("space")) {
 			// Holding adds 20 upward and half a unit less forward push; log() grows the push with
-			// distance.
-			playerRB.AddForce (new Vector2 ((forwardForce - 0.5f + log (transform.position.x)), 20f));
+			// distance. Each push is scaled by this frame's share of a physics step, so it is the
+			// same at any frame rate.
+			playerRB.AddForce (new Vector2 ((forwardForce - 0.5f + log (transform.position.x)), 20f) * (Time.deltaTime / Time.fixedDeltaTime));
 			force = (forwardForce - 0.5f + log (transform.position.x));
 		}else{
-			playerRB.AddForce (new Vector2 (forwardForce + log (transform.position.x), 0f));
+			playerRB.AddForce (new Vector2 (forwardForce + log (transform.position.x), 0f) * (Time.deltaTime / Time.fixedDeltaTime));
 			force = (forwardForce + log (transform.position.x));
 		}
 
@@ -52,7 +53,7 @@ public class Controls : MonoBehaviour {
 		if (transform.position.y < -1f) {
 			moveParticle.emit = true;
 			anim.Play ("forward");
-			playerRB.AddForce (new Vector2 (1f + log (transform.position.x), 0f));
+			playerRB.AddForce (new Vector2 (1f + log (transform.position.x), 0f) * (Time.deltaTime / Time.fixedDeltaTime));
 			force += (1f + log (transform.position.x));
 		} else {
 			moveParticle.emit = false;

@@ -298,6 +298,10 @@ namespace UnityEngine {
 			this.y = y;
 		}
 
+		public static Vector2 operator * (Vector2 vector, float factor) {
+			return new Vector2 (vector.x * factor, vector.y * factor);
+		}
+
 		public static Vector2 ClampMagnitude (Vector2 vector, float maxLength) {
 			float length = (float)Math.Sqrt (vector.x * vector.x + vector.y * vector.y);
 			return length > maxLength ? new Vector2 (vector.x * maxLength / length, vector.y * maxLength / length) : vector;
@@ -336,6 +340,12 @@ namespace UnityEngine {
 		public static Color yellow => new Color (1, 0.92f, 0.016f);
 		public static Color cyan => new Color (0, 1, 1);
 		public static Color magenta => new Color (1, 0, 1);
+	}
+
+	/// <summary>The frame loop runs one Update per physics step, so a frame lasts one step.</summary>
+	public static class Time {
+		public static float deltaTime => Engine.step;
+		public static float fixedDeltaTime => Engine.step;
 	}
 
 	public static class Mathf {
