@@ -7,8 +7,6 @@ using UnityEngine;
 public class Obstacle : MonoBehaviour {
 	public GameController controller;
 	public Level lvlController;
-	public Obstacle() {
-	}
 	// Use this for initialization
 	void Start () {
 		controller = GameObject.FindGameObjectWithTag("GameController").GetComponent<GameController>();

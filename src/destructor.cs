@@ -2,8 +2,6 @@ using UnityEngine;
 
 public class destructor : MonoBehaviour {
 	public Level controller;
-	public destructor() {
-	}
 	public void Awake() {
 		controller = GameObject.FindGameObjectWithTag("level").GetComponent<Level>();
 	}
