@@ -38,14 +38,14 @@ public class Controls : MonoBehaviour {
 		moveParticle.gameObject.transform.position= new Vector3 (transform.position.x, -3.05f, transform.position.z);
 
 		if (Input.touchCount > 0 || Input.GetKey ("space")) {
-			// Holding adds 20 upward and half a unit less forward push; log() grows the push with
-			// distance. Each push is scaled by this frame's share of a physics step, so it is the
-			// same at any frame rate.
-			playerRB.AddForce (new Vector2 ((forwardForce - 0.5f + log (transform.position.x)), 20f) * (Time.deltaTime / Time.fixedDeltaTime));
-			force = (forwardForce - 0.5f + log (transform.position.x));
+			// Holding adds 20 upward and half a unit less forward push; distanceBonus() grows the
+			// push with distance. Each push is scaled by this frame's share of a physics step, so it
+			// is the same at any frame rate.
+			playerRB.AddForce (new Vector2 ((forwardForce - 0.5f + distanceBonus (transform.position.x)), 20f) * (Time.deltaTime / Time.fixedDeltaTime));
+			force = (forwardForce - 0.5f + distanceBonus (transform.position.x));
 		}else{
-			playerRB.AddForce (new Vector2 (forwardForce + log (transform.position.x), 0f) * (Time.deltaTime / Time.fixedDeltaTime));
-			force = (forwardForce + log (transform.position.x));
+			playerRB.AddForce (new Vector2 (forwardForce + distanceBonus (transform.position.x), 0f) * (Time.deltaTime / Time.fixedDeltaTime));
+			force = (forwardForce + distanceBonus (transform.position.x));
 		}
 
 		// Below y = -1 the player counts as on the ground: it gets an extra forward push and the
@@ -53,8 +53,8 @@ public class Controls : MonoBehaviour {
 		if (transform.position.y < -1f) {
 			moveParticle.emit = true;
 			anim.Play ("forward");
-			playerRB.AddForce (new Vector2 (1f + log (transform.position.x), 0f) * (Time.deltaTime / Time.fixedDeltaTime));
-			force += (1f + log (transform.position.x));
+			playerRB.AddForce (new Vector2 (1f + distanceBonus (transform.position.x), 0f) * (Time.deltaTime / Time.fixedDeltaTime));
+			force += (1f + distanceBonus (transform.position.x));
 		} else {
 			moveParticle.emit = false;
 			if(!(playerRB.isKinematic)){anim.Play ("jump");}
@@ -64,20 +64,20 @@ public class Controls : MonoBehaviour {
 	void FixedUpdate(){
 		// Speed is capped at forwardForce plus the distance bonus, so the cap rises as the run
 		// goes on; at x = 500 on Easy it is forwardForce + 1.
-		playerRB.velocity = Vector2.ClampMagnitude (playerRB.velocity, forwardForce + log (transform.position.x));
+		playerRB.velocity = Vector2.ClampMagnitude (playerRB.velocity, forwardForce + distanceBonus (transform.position.x));
 	}
 
 	/// <summary>
-	/// Despite the name, this is linear: distance divided by 500, 250 or 150 by difficulty, so x =
-	/// 300 gives 0.6, 1.2 or 2 on Easy, Medium or Hard.
+	/// The distance divided by 500, 250 or 150 by difficulty, so x = 300 gives 0.6, 1.2 or 2 on Easy,
+	/// Medium or Hard.
 	/// </summary>
-	public float log(float nb){
+	public float distanceBonus(float distance){
 		if (controller.difficulty == "Easy") {
-			return nb / 500;
+			return distance / 500;
 		} else if(controller.difficulty == "Medium"){
-			return nb / 250;
+			return distance / 250;
 		} else{
-			return nb / 150;
+			return distance / 150;
 		}
 	}
 
