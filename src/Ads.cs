@@ -86,7 +86,7 @@ public class Ads : MonoBehaviour {
 	}
 
 	public void restart(){
-		// The panel is reset after LoadLevel is requested; this object is destroyed with the old scene,
+		// The panel is reset after LoadScene is requested; this object is destroyed with the old scene,
 		// so only the new scene's Ads, with its own panel and camera, is left.
 		SceneManager.LoadScene ("Game2");
 		Destroy (gameObject);
