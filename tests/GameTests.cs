@@ -8,10 +8,10 @@ using Xunit;
 [assembly: CollectionBehavior (DisableTestParallelization = true)]
 
 /// <summary>Each test drives the scenes that the start builds, through its clicks, keys and frames.</summary>
-public class JobTests {
+public class GameTests {
 	const int Sunny = 2, Rainy = 1, LowDraw = 1;
 
-	public JobTests () {
+	public GameTests () {
 		PlayerPrefs.SetFloat ("record", 0);
 		Environment.SetEnvironmentVariable ("ADS_RESULT", null);
 	}
